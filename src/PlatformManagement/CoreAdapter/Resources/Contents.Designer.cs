@@ -292,6 +292,12 @@ namespace torneTec.PlatformManagement.CoreAdapter.Resources {
             }
         }
         
+        internal static string IDS_BOARD_INVALID {
+            get {
+                return ResourceManager.GetString("IDS_BOARD_INVALID", resourceCulture);
+            }
+        }
+        
         internal static string IDS_DEVICEFILTER_FILEEXT {
             get {
                 return ResourceManager.GetString("IDS_DEVICEFILTER_FILEEXT", resourceCulture);
@@ -304,15 +310,45 @@ namespace torneTec.PlatformManagement.CoreAdapter.Resources {
             }
         }
         
+        internal static string IDS_DOWNLOAD_RTA_FAILED {
+            get {
+                return ResourceManager.GetString("IDS_DOWNLOAD_RTA_FAILED", resourceCulture);
+            }
+        }
+        
         internal static string IDS_ERROR_PFNAME {
             get {
                 return ResourceManager.GetString("IDS_ERROR_PFNAME", resourceCulture);
             }
         }
 
+        internal static string IDS_FAILED_START_RTA {
+            get {
+                return ResourceManager.GetString("IDS_FAILED_START_RTA", resourceCulture);
+            }
+        }
+        
+        internal static string IDS_FAILED_STOP_RTA {
+            get {
+                return ResourceManager.GetString("IDS_FAILED_STOP_RTA", resourceCulture);
+            }
+        }
+        
+        internal static string IDS_FAILED_UNLOAD_RTA {
+            get {
+                return ResourceManager.GetString("IDS_FAILED_UNLOAD_RTA", resourceCulture);
+            }
+        }
+        
         internal static string IDS_HARDWARE_VIEW {
             get {
                 return ResourceManager.GetString("IDS_HARDWARE_VIEW", resourceCulture);
+            }
+        }
+        
+        internal static string IDS_INVALID_OBJECT {
+            get {
+                return ResourceManager.GetString("IDS_INVALID_OBJECT", resourceCulture);
             }
         }
         
@@ -328,9 +364,33 @@ namespace torneTec.PlatformManagement.CoreAdapter.Resources {
             }
         }
         
+        internal static string IDS_PROPERTIES {
+            get {
+                return ResourceManager.GetString("IDS_PROPERTIES", resourceCulture);
+            }
+        }
+        
+        internal static string IDS_PROPERTY_NOT_AVAILABLE {
+            get {
+                return ResourceManager.GetString("IDS_PROPERTY_NOT_AVAILABLE", resourceCulture);
+            }
+        }
+        
+        internal static string IDS_RTA_INVALID_STATE {
+            get {
+                return ResourceManager.GetString("IDS_RTA_INVALID_STATE", resourceCulture);
+            }
+        }
+        
         internal static string IDS_Slot {
             get {
                 return ResourceManager.GetString("IDS_Slot", resourceCulture);
+            }
+        }
+        
+        internal static string IDS_TYPE_SCALEXIO {
+            get {
+                return ResourceManager.GetString("IDS_TYPE_SCALEXIO", resourceCulture);
             }
         }
         

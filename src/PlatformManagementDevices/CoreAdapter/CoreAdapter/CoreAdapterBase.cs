@@ -40,7 +40,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
         /// <summary>
         /// Instance of the XMLParser
         /// </summary>
-        protected static CoreAdapterXML g_XmlParser;
+        internal static CoreAdapterXML g_XmlParser;
 
         #endregion
 
