@@ -585,7 +585,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
                 case DownloadManagement.ApplicationAction.StateChanged:
                     UpdateRTANode(e.Application);
                     break;
-                case DownloadManagement.ApplicationAction.Unloaded:
+                case DownloadManagement.ApplicationAction.RtaUnloaded:
                     RemoveRTANode(e.Application);
                     break;
             }
@@ -1026,6 +1026,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
                     if (m_DeviceListProvider != null)
                     {
                         m_DeviceListProvider.ViewChanged -= new EventHandler(m_DeviceListProvider_ViewChanged);
+                        m_DeviceListProvider.OnNewDeviceDetected -= m_DeviceListProvider_OnNewDeviceDetected;
                         m_DeviceListProvider = null;
                     }
                 }
@@ -1745,6 +1746,11 @@ namespace torneTec.PlatformManagement.CoreAdapter
         #endregion
 
         #region IDeviceHandleSupportingPlatform interface implementation
+        public override object GetDevicePreferencesDialog()
+        {
+            return m_DevicePrefCtrl.Control;
+        }
+
         public override void CancelDevicePreferences()
         {
             if (m_DevicePrefCtrl.Control.Controls.Count > 0)
@@ -2253,11 +2259,11 @@ namespace torneTec.PlatformManagement.CoreAdapter
                 result = dwManager.UnloadApplication(rta);
                 if (result)
                 {
-                    this.MessageWrapper.Submit(new Messages.IDS_STOP_APP_SUCCEEDED(rta.Name, GetDeviceName()));
+                    this.MessageWrapper.Submit(new Messages.IDS_UNLOAD_APP_SUCCEEDED(rta.Name, GetDeviceName()));
                 }
                 else
                 {
-                    this.MessageWrapper.Submit(new Messages.IDS_STOP_APP_FAILED(rta.Name, GetDeviceName()));
+                    this.MessageWrapper.Submit(new Messages.IDS_UNLOAD_APP_FAILED(rta.Name, GetDeviceName()));
                 }
             }
             return result;
@@ -2272,14 +2278,14 @@ namespace torneTec.PlatformManagement.CoreAdapter
                     property = GetPlatformInformation(PlatformInformation.PlatformType);
                     return true;
                 case PlatformProperty.ConnectionType:
-                    property = GetPlatformInformation(PlatformInformation.ConnectionType);
+                    property = GetPlatformInformation(PlatformInformation.InterfaceAdapterType);
                     return true;
                 case PlatformProperty.IpAddress:
                 case PlatformProperty.NickName:
                     property = GetPlatformInformation(PlatformInformation.IpAddress);
                     return true;
                 case PlatformProperty.ConnectionState:
-                    property = GetPlatformState(PlatformStates.ConnectionState);
+                    property = GetPlatformState(PlatformStates.Connection);
                     return true;
                 case PlatformProperty.SerialNumber:
                     property = GetPlatformInformation(PlatformInformation.SerialNumber);

@@ -528,7 +528,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
 
                 foreach (ListViewItem lvi in this.diagnosisListview.SelectedItems)
                 {
-                    if (lvi.SubItems[1].Text.Equals("Triggered"))
+                    if (lvi.SubItems[1].Text.Equals(DiagnosticTriggerStatus.eDiagnosticStatusTriggered.ToString()))
                     {
                         ackPossible = true;
                     }
@@ -2567,9 +2567,10 @@ namespace torneTec.PlatformManagement.CoreAdapter
                 PlatformManagerCoreAdapterContextMenuNode node = tree.SearchNodeByID(lParentMenuItemId, tree.Root);
                 if (node != null)
                 {
-                    if (node.Children.Count > plSubMenuItemId + 1)
+                    int next = node.Children.IndexOf(tree.SearchNodeByID(plSubMenuItemId, tree.Root)) + 1;
+                    if (next > 0 && node.Children.Count > next)
                     {
-                        plSubMenuItemId = node.Children[plSubMenuItemId + 1].Id;
+                        plSubMenuItemId = node.Children[next].Id;
                     }
                     else
                     {

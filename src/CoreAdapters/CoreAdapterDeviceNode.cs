@@ -233,6 +233,22 @@ namespace torneTec.PlatformManagement.CoreAdapter
         /// </summary>
         public List<PlatformMenuItem<PlatformManagerCoreAdapterContextMenuNode>> MenuItems { get; private set; }
 
+        /// <summary>
+        /// Gets the child nodes, as the host shows them
+        /// </summary>
+        IEnumerable<IPlatformNode> IPlatformNode.Children
+        {
+            get { return this.Children; }
+        }
+
+        /// <summary>
+        /// Gets the context menu, as the host shows it
+        /// </summary>
+        IEnumerable<IPlatformMenuItem> IPlatformNode.MenuItems
+        {
+            get { return this.MenuItems; }
+        }
+
         #endregion Properties
 
         /// <summary>

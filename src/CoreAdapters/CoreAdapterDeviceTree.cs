@@ -51,6 +51,14 @@ namespace torneTec.PlatformManagement.CoreAdapter
         internal CoreAdapterDeviceNode Root { get; private set; }
 
         /// <summary>
+        /// Gets the root node, as the host shows it
+        /// </summary>
+        IPlatformNode IPlatformTree.Root
+        {
+            get { return this.Root; }
+        }
+
+        /// <summary>
         /// Gets or sets the latest node id handed out; the root's first child takes id 1
         /// </summary>
         public int LatestID { get; set; }

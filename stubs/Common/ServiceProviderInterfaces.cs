@@ -39,6 +39,8 @@ namespace torneTec.Common.ServiceProviderInterfaces
         eMeasurementState,
     }
 
+    // A COM service: the host hands it out by this GUID (Mono gives types without one Guid.Empty).
+    [System.Runtime.InteropServices.Guid("8e766fe0-cd7a-4e33-9fba-93aa065b3112")]
     public interface IGlobalStateProvider
     {
         void GetGlobalState(GlobalState state, out int value);

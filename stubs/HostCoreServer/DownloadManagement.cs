@@ -25,7 +25,6 @@ namespace torneTec.HostCoreServer.DownloadManagement
     {
         Loaded,
         StateChanged,
-        Unloaded,
         RtaUnloaded
     }
 

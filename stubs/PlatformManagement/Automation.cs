@@ -30,13 +30,12 @@ namespace torneTec.PlatformManagement.Automation
         None = 0
     }
 
-    // I/O board types by name "DS" + the board's DS number.
+    // I/O board types by name "DS" + the board's DS number (those of the sample device files).
     public enum IOPlatformType
     {
-        DS1001 = 1001,
-        DS1002 = 1002,
-        DS1003 = 1003,
-        DS1004 = 1004
+        DS4101 = 4101,
+        DS4201 = 4201,
+        DS4301 = 4301
     }
 
     public enum ApplicationState

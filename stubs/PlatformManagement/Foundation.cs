@@ -39,7 +39,7 @@ namespace torneTec.PlatformManagement.Foundation.PlatformNodes
 
     // A context menu item of a platform node; its command id, text, image and enabled state are computed by the
     // functions the platform sets, and invoking it runs InvokeMenuHandler.
-    public class PlatformMenuItem<T>
+    public class PlatformMenuItem<T> : IPlatformMenuItem
     {
         private Func<PlatformMenuItem<T>, int> m_CommandId;
         private Func<PlatformMenuItem<T>, string> m_DisplayText;
@@ -55,6 +55,11 @@ namespace torneTec.PlatformManagement.Foundation.PlatformNodes
         public T Item { get; }
 
         public List<PlatformMenuItem<T>> SubItems { get; }
+
+        IEnumerable<IPlatformMenuItem> IPlatformMenuItem.SubItems
+        {
+            get { return this.SubItems; }
+        }
 
         public Func<PlatformMenuItem<T>, object, object> InvokeMenuHandler { get; set; }
 

@@ -1,6 +1,7 @@
 // Stand-in for the maker's torneTec.InterfaceDefinitions.PlatformManagement (+ .Categorization, .Assignment, .Internal,
 // .PlatformInterfaces), the Platform Manager host's interfaces (not served by any registry): only what CoreAdapter calls.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using torneTec.PlatformManagement.Automation;
 
@@ -52,12 +53,28 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
         Image GetMenuIcon(int index);
     }
 
+    // A node of a platform's tree, as the host shows it with its context menu.
     public interface IPlatformNode
     {
+        string Name { get; }
+        string Text { get; }
+        int ActiveIcon { get; }
+        int Overlay { get; }
+        IEnumerable<IPlatformNode> Children { get; }
+        IEnumerable<IPlatformMenuItem> MenuItems { get; }
+    }
+
+    public interface IPlatformMenuItem
+    {
+        string DisplayText { get; }
+        bool Enabled { get; }
+        IEnumerable<IPlatformMenuItem> SubItems { get; }
+        object Invoke(object parameter);
     }
 
     public interface IPlatformTree
     {
+        IPlatformNode Root { get; }
     }
 
     public interface IPlatformObject
@@ -172,8 +189,7 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
 
     public enum PlatformStates
     {
-        Connection,
-        ConnectionState
+        Connection
     }
 
     public enum PlatformInformation
@@ -183,7 +199,6 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
         PlatformType,
         PlatformStateIcon,
         PlatformStateOverlay,
-        ConnectionType,
         IpAddress,
         SerialNumber,
         ProductName,
