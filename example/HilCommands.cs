@@ -266,7 +266,7 @@ namespace Example
         {
             Print("adapter disposed " + this.m_Adapter.Disposed + ", device disposed " + this.m_Device.Disposed
                 + ", device listeners " + this.m_Device.Listeners + ", device list listeners " + this.m_Devices.Listeners
-                + ", download manager disposed " + this.m_DownloadManager?.Disposed
+                + ", download manager disposed " + this.m_DownloadManager?.Disposed + ", download manager listeners " + this.m_DownloadManager?.Listeners
                 + ", low-level connections " + HWOperator.Communication.Connections.Count);
         }
     }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using torneTec.Common.InterfaceDefinitions.DeviceInterfacesLib;
 using torneTec.Common.MessageHandler.MessageWrapper;
 using torneTec.HostCoreServer.DeviceListProvider;
 using torneTec.HostCoreServer.DownloadManagement;
@@ -109,17 +108,6 @@ namespace torneTec.PlatformManagement.CoreAdapter
         /// <param name="start">node to start the search with</param>
         /// <returns>the node or null</returns>
         internal CoreAdapterDeviceNode SearchNode(IHardwareItem item, CoreAdapterDeviceNode start)
-        {
-            return item == null ? null : Find(start, node => object.Equals(node.CoreTreeItem, item));
-        }
-
-        /// <summary>
-        /// Searches the node of a diagnosable hardware item
-        /// </summary>
-        /// <param name="item">the hardware item</param>
-        /// <param name="start">node to start the search with</param>
-        /// <returns>the node or null</returns>
-        internal CoreAdapterDeviceNode SearchNode(IHWDiagnosis item, CoreAdapterDeviceNode start)
         {
             return item == null ? null : Find(start, node => object.Equals(node.CoreTreeItem, item));
         }

@@ -52,7 +52,7 @@ namespace torneTec.HostCoreServer.DownloadManagement
 
         public event EventHandler<DownloadProgressEventArgs> DownloadProgressed;
 
-        public int Listeners => this.ApplicationStateChanged?.GetInvocationList().Length ?? 0;
+        public int Listeners => (this.ApplicationStateChanged?.GetInvocationList().Length ?? 0) + (this.DownloadProgressed?.GetInvocationList().Length ?? 0);
 
         public DownloadResult Download(string path, DownloadTarget target, bool autostart, ISteerer steerer, IMessageTopologyComparer comparer)
         {
@@ -151,8 +151,6 @@ namespace torneTec.HostCoreServer.DownloadManagement
         public void Dispose()
         {
             this.Disposed = true;
-            this.ApplicationStateChanged = null;
-            this.DownloadProgressed = null;
         }
 
         private static bool HasBoard(IHardwareItem item, string type)

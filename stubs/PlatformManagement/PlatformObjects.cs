@@ -182,13 +182,11 @@ namespace torneTec.PlatformManagement.PlatformObjects.DownloadManager
     // platform's own steerer.
     public class DownloadSteerer : ISteerer
     {
-        private readonly Wrapper m_MessageWrapper;
         private readonly ISteerer m_Platform;
 
         public DownloadSteerer(LoadOption options, Wrapper messageWrapper, ISteerer platform)
         {
             this.Options = options;
-            this.m_MessageWrapper = messageWrapper;
             this.m_Platform = platform;
         }
 

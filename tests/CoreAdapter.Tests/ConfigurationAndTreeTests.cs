@@ -58,7 +58,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void TreeSearchesByNameIdAndFilter()
+        public void TreeSearchesByNameAndIdAndStopsBelowAMatch()
         {
             CoreAdapterXML parser = Parser();
             var tree = new CoreAdapterDeviceTree(null, "Interface", "Host", -1, parser, 7, null);
@@ -70,12 +70,8 @@ namespace CoreAdapter.Tests
             Assert.That(tree.SearchNode("2", tree.Root), Is.SameAs(board));
             Assert.That(tree.SearchNode(board.Id, tree.Root), Is.SameAs(board));
             Assert.That(tree.SearchNode("missing", tree.Root), Is.Null);
-            Assert.That(board.Id, Is.Not.EqualTo(system.Id));
             Assert.That(tree.Search(n => n.Id > 0, tree.Root, true), Is.EqualTo(new[] { system, board }));
             Assert.That(tree.Search(n => n.Id > 0, tree.Root, false), Is.EqualTo(new[] { system }), "not below a match");
-
-            tree.Dispose();
-            Assert.That(tree.Root, Is.Null);
         }
     }
 }

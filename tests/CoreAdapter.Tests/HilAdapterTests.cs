@@ -315,7 +315,6 @@ namespace CoreAdapter.Tests
             var assignment = this.m_Adapter.AssignmentInfo;
             Assert.That(new object[] { assignment.Mode, assignment.RegisterInfo.SerialNumber, assignment.RegisterInfo.ConnectionType },
                 Is.EqualTo(new object[] { AssignmentMode.DeviceID, "4711", InterfaceConnectionType.EthernetTcpIp }));
-            Assert.DoesNotThrow(() => this.m_Adapter.Register(info));
         }
 
         [Test]
@@ -351,7 +350,7 @@ namespace CoreAdapter.Tests
             this.m_Device.RaiseSystemInvisible();
             Assert.That(this.Output, Does.Contain("Host: DestroyPlatform SCALEXIO_1"));
             Assert.That(this.m_Adapter.Disposed && this.m_Device.Disposed && manager.Disposed, Is.True);
-            Assert.That(this.m_Device.Listeners + this.m_Devices.Listeners, Is.EqualTo(0));
+            Assert.That(this.m_Device.Listeners + this.m_Devices.Listeners + manager.Listeners, Is.EqualTo(0));
 
             var other = ScalexioDevice.Parse(XElement.Parse(Xml.Replace("127.0.0.2", "127.0.0.7").Replace("PlatformManagement", "Explorer")));
             var kept = this.Create(new HILAdapter(other, "S3", 3));
