@@ -1719,7 +1719,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
             if (parentSteerer == null)
                 throw new System.ArgumentNullException("parentSteerer");
 
-            return parentSteerer.Query(name, args);
+            return parentSteerer.Query(name, new System.Collections.ArrayList(args).ToArray());
         }
 
         public object QueryValue(string name, ICollection args)

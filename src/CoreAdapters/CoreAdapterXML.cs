@@ -103,6 +103,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
                 }
                 else
                 {
+                    parseString = instr;
                     instr = "";
                 }
 

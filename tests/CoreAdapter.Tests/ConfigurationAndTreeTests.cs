@@ -33,6 +33,10 @@ namespace CoreAdapter.Tests
             Assert.That(parser.GetDefaultMethodByType("Device"), Is.EqualTo(4));
             Assert.That(parser.GetDefaultMethodByType("System"), Is.EqualTo(-1));
             Assert.That(parser.getStackIcons().Count, Is.EqualTo(9));
+
+            var unended = new CoreAdapterXML("<A><TYPEDEF><Board>Board;Carrier</Board><HILBoard>DS*</HILBoard></TYPEDEF></A>");
+            Assert.That(unended.GetTypeByCoreNodeType("Carrier"), Is.EqualTo("Board"), "last entry without ';'");
+            Assert.That(unended.GetTypeByCoreNodeType("DS2655"), Is.EqualTo("HILBoard"), "star entry without ';'");
         }
 
         [Test]

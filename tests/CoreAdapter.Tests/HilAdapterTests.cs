@@ -252,6 +252,8 @@ namespace CoreAdapter.Tests
             Assert.That(this.Output, Does.Contain("IDS_APPLICATION_RESOURCE_CONFLICT Question 26: demo; Running; Bench -> OK"));
             Assert.That(this.m_Adapter.RTApplications.Single().Name, Is.EqualTo("newio"));
             Assert.That(this.m_Adapter.LoadRTApplication(NewIo, LoadOption.Restart), Is.Not.Null, "already loaded: replaced");
+            Assert.That(this.m_Adapter.QueryValue(this.m_Adapter, "HardwareCompatibilityWarning", new object[] { IncompatibilityClasses.Partly_Compatible_IO_Warning, NewIo }),
+                Is.EqualTo(DownloadProceeding.Proceed), "a parent steerer gets both arguments");
         }
 
         [Test]
@@ -285,6 +287,7 @@ namespace CoreAdapter.Tests
             Assert.That(io.Cast<IPmIOPlatform>().Select(b => b.Name + "|" + b.DisplayName + "|" + b.Description + "|" + b.Type),
                 Is.EqualTo(new[] { "ds4101|IO-A (Slot: 1)|IO-A|DS4101", "ds4201|CAN (Slot: 3)|CAN|DS4201", "ds4101_2|IO-B (Slot: 5)|IO-B|DS4101" }));
             Assert.That(((IPmIOPlatform)io.Item(2)).Name, Is.EqualTo("ds4101_2"));
+            Assert.That(((IPmIOPlatform)io.Item((short)2)).Name, Is.EqualTo("ds4101_2"), "a COM client's short index");
             Assert.That(((IPmIOPlatform)io.Item("ds4201")).Description, Is.EqualTo("CAN"));
             Assert.That(io.Contains("ds4101_2") && !io.Contains("ds9"), Is.True);
             Assert.Throws<ArgumentOutOfRangeException>(() => io.Item("ds9"));

@@ -95,7 +95,7 @@ namespace torneTec.PlatformManagement.CoreAdapter.Automation
                 }
                 else // by index
                 {
-                    result = GetItemByIdx((int)Index);
+                    result = GetItemByIdx(Convert.ToInt32(Index));
                 }
                 if (result == null)
                 {
