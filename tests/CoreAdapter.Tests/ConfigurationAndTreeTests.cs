@@ -7,7 +7,7 @@ using torneTec.PlatformManagement.CoreAdapter.Resources;
 namespace CoreAdapter.Tests
 {
     /// <summary>
-    /// X1: the shipped adapter configuration read through CoreAdapterXML, and the rules of the device tree.
+    /// The shipped adapter configuration read through CoreAdapterXML, and the rules of the device tree.
     /// </summary>
     [TestFixture]
     public class ConfigurationAndTreeTests

@@ -26,8 +26,8 @@ using torneTec.PlatformManagement.Host;
 namespace CoreAdapter.Tests
 {
     /// <summary>
-    /// H1-H13: a SCALEXIO system through HILAdapter as the host stand-in drives it, on the device and download-manager
-    /// stand-ins; then the rules the jobs rest on.
+    /// A SCALEXIO system through HILAdapter as the host stand-in drives it, on the device and download-manager
+    /// stand-ins; then the rules the adapter rests on.
     /// </summary>
     [TestFixture]
     [Apartment(ApartmentState.STA)]
@@ -88,7 +88,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void H1_BuildsTheTreeFromTheInventoryWithUniqueIoNames()
+        public void BuildsTheTreeFromTheInventoryWithUniqueIoNames()
         {
             Assert.That(this.Lines(), Is.EqualTo(new[]
             {
@@ -104,7 +104,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void H2_WaitsForTheLinkedDeviceAndIgnoresOthers()
+        public void WaitsForTheLinkedDeviceAndIgnoresOthers()
         {
             var device = ScalexioDevice.Parse(XElement.Parse(Xml.Replace("127.0.0.2", "127.0.0.5")));
             var adapter = new HILAdapter(device.LinkInfo, "S2", 2);
@@ -121,7 +121,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void H3_FollowsAddedRemovedRenamedBoardsAndTheInventoryView()
+        public void FollowsAddedRemovedRenamedBoardsAndTheInventoryView()
         {
             HardwareItem pu = this.m_Device.Find("PU");
             pu.Add(new HardwareItem("IO-C", "DS4101", "4", "4101"));
@@ -145,7 +145,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void H4_ContextMenusCommandTheirNodes()
+        public void ContextMenusCommandTheirNodes()
         {
             Assert.That(Texts(this.Node("PU").MenuItems), Is.EqualTo(new[] { "Load Application...", "Properties..." }));
             DSCFileDialogWrapper.FileToPick = Sdf;
@@ -173,7 +173,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void H5_LoadsApplicationsFromRtaAndSdfFiles()
+        public void LoadsApplicationsFromRtaAndSdfFiles()
         {
             var first = (IControllableRealTimeApplication)this.m_Adapter.LoadRTApplication(Sdf, LoadOption.ReuseAlreadyLoaded);
             ulong id = first.ID;
@@ -196,7 +196,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void H6_ControlsTheApplicationByNameAndThroughItsObject()
+        public void ControlsTheApplicationByNameAndThroughItsObject()
         {
             var app = (ControllableRealTimeApplication)this.m_Adapter.LoadRTApplication(Rta, LoadOption.ReuseAlreadyLoaded);
             Assert.That(app.State, Is.EqualTo(ApplicationState.Stopped), "loaded");
@@ -224,7 +224,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void H7_AnswersWhetherAnApplicationIsLoadedOrRunningAndItsId()
+        public void AnswersWhetherAnApplicationIsLoadedOrRunningAndItsId()
         {
             Assert.That(this.m_Adapter.IsRtApplicationLoaded(Sdf), Is.False);
             var app = (IControllableRealTimeApplication)this.m_Adapter.LoadRTApplication(Rta, LoadOption.Restart);
@@ -237,7 +237,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void H8_SteersDownloadsThroughDialogs()
+        public void SteersDownloadsThroughDialogs()
         {
             this.m_Adapter.LoadRTApplication(Rta, LoadOption.Restart);
             MessageHandlerBase.Answer = DialogResultCode.No;
@@ -257,7 +257,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void H8_UnderAutomationSteersFromTheFlagsGiven()
+        public void UnderAutomationSteersFromTheFlagsGiven()
         {
             this.m_Adapter.LoadRTApplication(Rta, LoadOption.ReuseAlreadyLoaded);
             using (new AutomationFlag(true))
@@ -274,7 +274,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void H9_AutomationDescribesThePlatformAndItsIoBoards()
+        public void AutomationDescribesThePlatformAndItsIoBoards()
         {
             IPmSCALEXIOIdentificationInformation id = this.Com.Identification;
             Assert.That(new object[] { id.BoardName, id.BoardType, id.IPAddress, id.Identifier, id.MACAddress },
@@ -301,7 +301,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void H10_PlatformInformationPropertiesAndRegistration()
+        public void PlatformInformationPropertiesAndRegistration()
         {
             Assert.That(new[] { PlatformInformation.IpAddress, PlatformInformation.SerialNumber, PlatformInformation.ProductName, PlatformInformation.CoreType }
                 .Select(this.m_Adapter.GetPlatformInformation), Is.EqualTo(new object[] { "127.0.0.2", "4711", "Unit", Contents.IDS_TYPE_SCALEXIO }));
@@ -321,7 +321,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void H11_DevicePreferencesCommitAndCancelTheCheckBox()
+        public void DevicePreferencesCommitAndCancelTheCheckBox()
         {
             var box = (CheckBox)((Control)this.m_Adapter.GetDevicePreferencesDialog()).Controls.Find("Checkbox_IOCircuit", true).Single();
             box.Checked = true;
@@ -335,7 +335,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void H12_DeviceHandleOpensOneLowLevelConnectionUntilDispose()
+        public void DeviceHandleOpensOneLowLevelConnectionUntilDispose()
         {
             int before = HWOperator.Communication.Connections.Count;
             IntPtr handle = this.m_Adapter.DeviceHandle;
@@ -347,7 +347,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void H13_DeviceGoneDestroysThePlatformAndDisposeReleasesEverything()
+        public void DeviceGoneDestroysThePlatformAndDisposeReleasesEverything()
         {
             var manager = (DeviceDownloadManager)this.m_Adapter.DownloadManager;
             this.m_Device.RaiseSystemInvisible();

@@ -17,8 +17,8 @@ using torneTec.PlatformManagement.Host;
 namespace CoreAdapter.Tests
 {
     /// <summary>
-    /// R1-R9: RapidProAdapter on a RapidPro device stand-in, driven as the host stand-in drives it, and the rules the
-    /// jobs rest on (diagnosis states and overlays, menu skipping, access restriction, processor-mode icons).
+    /// RapidProAdapter on a RapidPro device stand-in, driven as the host stand-in drives it, and the rules the
+    /// adapter rests on (diagnosis states and overlays, menu skipping, access restriction, processor-mode icons).
     /// </summary>
     [TestFixture]
     [Apartment(ApartmentState.STA)]
@@ -62,7 +62,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void R1_CreateBuildsTheStackWithLayerAndSlotTexts()
+        public void CreateBuildsTheStackWithLayerAndSlotTexts()
         {
             this.Create("Stop");
             Assert.That(this.Walk().Select(this.Text), Is.EqualTo(new[] { "Host", "RpSystem", "Stack", "CtrlUnit (Layer: 0)",
@@ -74,7 +74,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void R1_FirmwareOutOfDateWarnsAndDisablesThePreferences()
+        public void FirmwareOutOfDateWarnsAndDisablesThePreferences()
         {
             this.Create("Stop", update: true);
             Assert.That(this.Icon(this.Rack), Is.EqualTo(40), "StackIcons StopoldFW");
@@ -83,7 +83,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void R1_NoInventoryReportsTheConnectionError()
+        public void NoInventoryReportsTheConnectionError()
         {
             this.m_Device = RapidProDevice.Parse("<RapidPro serial='1' owner='PlatformManagement'/>");
             this.m_Adapter = new RapidProAdapter(this.m_Device, "RP", 1);
@@ -94,7 +94,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void R2_NavigatorWalksPositionsAndGivesNodeAttributes()
+        public void NavigatorWalksPositionsAndGivesNodeAttributes()
         {
             this.Create();
             this.m_Adapter.GetFirstSubNode("DigOut", out long position, out string child);
@@ -115,7 +115,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void R3_MenusGiveTextsStatesIdsTypesGuidsAndDefault()
+        public void MenusGiveTextsStatesIdsTypesGuidsAndDefault()
         {
             this.Create();
             string rack = this.Rack;
@@ -147,7 +147,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void R4_RunAndIdleAfterTheQuestion()
+        public void RunAndIdleAfterTheQuestion()
         {
             this.Create("Stop");
             this.Call(this.Rack, "Run");
@@ -193,7 +193,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void R5_DiagnosisEventsCommandsAndTray()
+        public void DiagnosisEventsCommandsAndTray()
         {
             this.Create();
             RapidProItem channel = this.m_Device.Find("DoCh1"), board = this.m_Device.Find("CtrlUnit");
@@ -218,7 +218,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void R5_DiagnosisDialogListsSortsDeletesAcknowledgedAndAsksForHelp()
+        public void DiagnosisDialogListsSortsDeletesAcknowledgedAndAsksForHelp()
         {
             this.Create();
             RapidProItem channel = this.m_Device.Find("DoCh1");
@@ -285,7 +285,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void R6_IOCircuitDialogAndPreferencesSteerTheMountingParameters()
+        public void IOCircuitDialogAndPreferencesSteerTheMountingParameters()
         {
             this.Create();
             RapidProItem channel = this.m_Device.Find("DoCh1");
@@ -316,7 +316,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void R7_ConfigurationIsDirtyWritesAndRenames()
+        public void ConfigurationIsDirtyWritesAndRenames()
         {
             this.Create();
             this.m_Device.Find("SigUnit").Rename("Inputs");
@@ -331,7 +331,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void R8_Properties()
+        public void PropertiesAreAddedSetReadAndRemoved()
         {
             this.Create();
             const PlatformProperty Nick = PlatformProperty.NickName;
@@ -343,7 +343,7 @@ namespace CoreAdapter.Tests
         }
 
         [Test]
-        public void R9_DeviceGoneDestroysThePlatformWhichReleasesTheHandle()
+        public void DeviceGoneDestroysThePlatformWhichReleasesTheHandle()
         {
             this.Create();
             this.m_Device.Vanish();
