@@ -98,7 +98,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
         private readonly object m_DownloadManagerLockObject = new object();
 
         /// <summary>
-        ///  Indicates ignoying hardware view/ network view compatobiocibbyu in DSNetwork properties according to given configuration.
+        ///  Indicates ignoying hardware view/ network view compatibility in DSNetwork properties according to given configuration.
         /// </summary>
         private bool m_DownloadIgnoreCompatibility;
 
@@ -835,8 +835,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
             IDownloadManager dwManager = this.GetDownloadManager();
             if (dwManager != null)
             {
-                IEnumerable<IApplication> apps = dwManager.GetLoadedApplications();
-                return apps;
+                return dwManager.GetLoadedApplications();
             }
             return new torneTec.Common.Foundation.BasicDataStructures.Enumerable.EmptyEnumerable<IApplication>();
         }
@@ -875,9 +874,9 @@ namespace torneTec.PlatformManagement.CoreAdapter
                         foreach (Ipc.IHardwareItem childItem in e.NewChildren)
                         {
                             int insertIndex = 0;
-                            int temp = -1;
+                            int newChildSlot = -1;
                             //Insert the new board ordered by increasing slot number
-                            if (Int32.TryParse(childItem.Slot.Split(new Char[] { ',' })[0], out temp))
+                            if (Int32.TryParse(childItem.Slot.Split(new Char[] { ',' })[0], out newChildSlot))
                             {
                                 if (null != node.Children)
                                 {
@@ -890,7 +889,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
                                             {
                                                 if (Int32.TryParse(node.Children[insertIndex].CoreTreeItem.Slot.Split(new Char[] { ',' })[0], out tempChildSlot))
                                                 {
-                                                    if (temp < tempChildSlot)
+                                                    if (newChildSlot < tempChildSlot)
                                                     {
                                                         break;
                                                     }
@@ -1705,10 +1704,10 @@ namespace torneTec.PlatformManagement.CoreAdapter
                     result = this.m_DownloadIgnoreCompatibility ? DownloadManagement.DownloadProceeding.Proceed : this.m_CompatibilityBehavior;
                     break;
                 case "ApplicationAlreadyLoaded":
-                    result = this.m_DownloadIgnoreApplicationRunning ? true : false;
+                    result = this.m_DownloadIgnoreApplicationRunning;
                     break;
                 case "ApplicationConflictWarning":
-                    result = this.m_DownloadIgnoreResouceConflict ? true : false;
+                    result = this.m_DownloadIgnoreResouceConflict;
                     break;
             }
             return result;
@@ -1986,8 +1985,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
         {
             PlatformObjects.DownloadManager.DownloadSteerer steerer = new PlatformObjects.DownloadManager.DownloadSteerer(options, this.MessageWrapper, this);
             steerer.MessageTopologyComparer = this.MsgTopologyComparer;
-            IRealTimeApplication rta = this.InternalDownloadRtApplication(applicationFullPath, steerer);
-            return rta;
+            return this.InternalDownloadRtApplication(applicationFullPath, steerer);
         }
 
         public IRealTimeApplications RTApplications
@@ -2235,12 +2233,12 @@ namespace torneTec.PlatformManagement.CoreAdapter
         /// <param name="targetPath">SDF or app file.</param>
         internal IApplication GetLoadedApplication(string targetPath)
         {
-            string Path;
-            if (TryGetRTAPath(targetPath, out Path))
+            string rtaPath;
+            if (TryGetRTAPath(targetPath, out rtaPath))
             {
                 IDownloadManager dwManager = GetDownloadManager();
                 if (dwManager != null)
-                    return dwManager.GetLoadedApplication(Path);
+                    return dwManager.GetLoadedApplication(rtaPath);
             }
             return null;
         }
@@ -2330,16 +2328,16 @@ namespace torneTec.PlatformManagement.CoreAdapter
                 // Return Overlay Icon Tree
                 case PlatformInformation.TreeOverlayIcon:
                     if (null != m_CNNode)
-                        retVal = (int)(m_CNNode.Overlay +
-                            int.Parse(torneTec.PlatformManagement.CoreAdapter.Resources.Contents.State_Icons_Offset));
+                        retVal = m_CNNode.Overlay +
+                            int.Parse(torneTec.PlatformManagement.CoreAdapter.Resources.Contents.State_Icons_Offset);
                     else
                         retVal = -1;
                     break;
                 // Return Standard Icon Tree
                 case PlatformInformation.TreeIcon:
                     if (null != m_CNNode)
-                        retVal = (int)(m_CNNode.ActiveIcon +
-                            int.Parse(torneTec.PlatformManagement.CoreAdapter.Resources.Contents.Icons_Offset));
+                        retVal = m_CNNode.ActiveIcon +
+                            int.Parse(torneTec.PlatformManagement.CoreAdapter.Resources.Contents.Icons_Offset);
                     else
                         retVal = (int)TreeIcons.TREE_ICON_SCALEXIO;
                     break;
@@ -2365,8 +2363,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
 
         private IAssignmentInfo CreateAssignmentInfo()
         {
-            PlatformObjects.AssignmentInfo assignmentInfo = new PlatformObjects.AssignmentInfo(PmAutomation.AssignmentMode.DeviceID, CreateRegisterInfo());
-            return assignmentInfo;
+            return new PlatformObjects.AssignmentInfo(PmAutomation.AssignmentMode.DeviceID, CreateRegisterInfo());
         }
 
         private IPlatformRegisterInfo CreateRegisterInfo()

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using Di = torneTec.HostCoreServer.DownloadManagement;
+using DownloadManagement = torneTec.HostCoreServer.DownloadManagement;
 using PmAutomation = torneTec.PlatformManagement.Automation;
 using PlfInterfaces = torneTec.InterfaceDefinitions.PlatformManagement.PlatformInterfaces;
 using torneTec.PlatformManagement.CoreAdapter.Resources;
@@ -15,7 +15,7 @@ namespace torneTec.PlatformManagement.CoreAdapter.Automation
         PmAutomation.IPmControllableRealTimeApplication, PlfInterfaces.IControllableRealTimeApplication2
     {
         private HILAdapter platform;
-        private Di.IApplication rta;
+        private DownloadManagement.IApplication rta;
 
         public ControllableRealTimeApplication(HILAdapter platform, string applicationPath)
         {
@@ -23,12 +23,12 @@ namespace torneTec.PlatformManagement.CoreAdapter.Automation
             Initialize(platform, app);
         }
 
-        public ControllableRealTimeApplication(HILAdapter platform, Di.IApplication application)
+        public ControllableRealTimeApplication(HILAdapter platform, DownloadManagement.IApplication application)
         {
             Initialize(platform, application);
         }
 
-        private void Initialize(HILAdapter platform, Di.IApplication application)
+        private void Initialize(HILAdapter platform, DownloadManagement.IApplication application)
         {
             this.platform = platform;
             var downloadManager = this.platform.DownloadManager;
@@ -39,9 +39,9 @@ namespace torneTec.PlatformManagement.CoreAdapter.Automation
             rta = application;
         }
 
-        private void DownloadManager_ApplicationStateChanged(object sender, Di.ApplicationEventArgs e)
+        private void DownloadManager_ApplicationStateChanged(object sender, DownloadManagement.ApplicationEventArgs e)
         {
-            if (e.Action == Di.ApplicationAction.RtaUnloaded &&
+            if (e.Action == DownloadManagement.ApplicationAction.RtaUnloaded &&
                 Object.Equals(e.Application, rta))
             {
                 this.rta = null;
@@ -108,7 +108,7 @@ namespace torneTec.PlatformManagement.CoreAdapter.Automation
             }
         }
 
-        private Di.IApplication RealTimeApplicaton
+        private DownloadManagement.IApplication RealTimeApplicaton
         {
             get
             {
@@ -195,14 +195,14 @@ namespace torneTec.PlatformManagement.CoreAdapter.Automation
 #pragma warning disable CS0618 // Type or member is obsolete
                     switch (RealTimeApplicaton.State)
                     {
-                        case Di.SimulationState.SimulationLoaded:
-                        case Di.SimulationState.SimulationLoadedAndPerformanceInitialized:
+                        case DownloadManagement.SimulationState.SimulationLoaded:
+                        case DownloadManagement.SimulationState.SimulationLoadedAndPerformanceInitialized:
                             state = PmAutomation.ApplicationState.Stopped;
                             break;
-                        case Di.SimulationState.SimulationRunning:
+                        case DownloadManagement.SimulationState.SimulationRunning:
                             state = PmAutomation.ApplicationState.Running;
                             break;
-                        case Di.SimulationState.SimulationPaused:
+                        case DownloadManagement.SimulationState.SimulationPaused:
                             state = PmAutomation.ApplicationState.Paused;
                             break;
                         default:
@@ -313,8 +313,7 @@ namespace torneTec.PlatformManagement.CoreAdapter.Automation
         {
             get
             {
-                var applicationParts = new PlatformObjects.DownloadManager.RealTimeApplicationParts(() => ApplicationParts);
-                return applicationParts;
+                return new PlatformObjects.DownloadManager.RealTimeApplicationParts(() => ApplicationParts);
             }
         }
 

@@ -12,16 +12,16 @@ namespace torneTec.PlatformManagement.CoreAdapter.Automation
     {
         private readonly CoreAdapterBase platform;
         private readonly string name;
-        private readonly Func<string, CoreAdapterDeviceNode> typeLookup;
+        private readonly Func<string, CoreAdapterDeviceNode> nodeLookup;
 
         internal SubIOBoard(
             CoreAdapterBase platform,
             string name,
-            Func<string, CoreAdapterDeviceNode> typeLookup)
+            Func<string, CoreAdapterDeviceNode> nodeLookup)
         {
             this.platform = platform;
             this.name = name;
-            this.typeLookup = typeLookup;
+            this.nodeLookup = nodeLookup;
         }
 
         #region --- IPmIOPlatform interface members ---
@@ -122,7 +122,7 @@ namespace torneTec.PlatformManagement.CoreAdapter.Automation
             {
                 platform.CheckCOMPlatformObjectValid();
 
-                var item = typeLookup(name);
+                var item = nodeLookup(name);
                 if (item == null)
                 {
                     throw new COMException(Contents.IDS_BOARD_INVALID);

@@ -143,7 +143,7 @@ namespace torneTec.PlatformManagement.CoreAdapter.Automation
 
         private Func<CoreAdapterDeviceNode, bool> IOPlatformByNameFilter(String name)
         {
-            return (x => ioBoardFilter(x) && ((CoreAdapterDeviceNode)x).UniqueName == name);
+            return (x => ioBoardFilter(x) && x.UniqueName == name);
         }
 
         private SubIOBoard CreateIOBoard(CoreAdapterDeviceNode ioCoreAdapterDeviceNode)
