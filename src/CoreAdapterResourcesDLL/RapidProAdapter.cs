@@ -282,12 +282,12 @@ namespace torneTec.PlatformManagement.CoreAdapter
                                         String oldName = current.Text;
                                         current.Text = s;
                                         this.UpdateOverlaysAndIcons(current);
-                                        this.OnUpdateNode((object)this, new UpdatePlatformEventArgs(oldName, current.Name));
+                                        this.OnUpdateNode(this, new UpdatePlatformEventArgs(oldName, current.Name));
                                     }
                                     else
                                     {
                                         this.UpdateOverlaysAndIcons(current);
-                                        this.OnUpdateNode((object)this, new UpdatePlatformEventArgs(current.Text, current.Name));
+                                        this.OnUpdateNode(this, new UpdatePlatformEventArgs(current.Text, current.Name));
                                     }
                                     break;
                                 case "Channel":
@@ -296,12 +296,12 @@ namespace torneTec.PlatformManagement.CoreAdapter
                                         String oldName = current.Text;
                                         current.Text = current.CoreTreeItem.Name;
                                         this.UpdateOverlaysAndIcons(current);
-                                        this.OnUpdateNode((object)this, new UpdatePlatformEventArgs(oldName, current.Name));
+                                        this.OnUpdateNode(this, new UpdatePlatformEventArgs(oldName, current.Name));
                                     }
                                     else
                                     {
                                         this.UpdateOverlaysAndIcons(current);
-                                        this.OnUpdateNode((object)this, new UpdatePlatformEventArgs(current.Text, current.Name));
+                                        this.OnUpdateNode(this, new UpdatePlatformEventArgs(current.Text, current.Name));
                                     }
                                     break;
                             }
@@ -391,7 +391,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
                                 }
                                 break;
                         }
-                        OnUpdateNode((object)this, new UpdatePlatformEventArgs(deviceNode.Text, deviceNode.Name));
+                        OnUpdateNode(this, new UpdatePlatformEventArgs(deviceNode.Text, deviceNode.Name));
                         if (this.m_ProcessorState == ProcessorStates.running)
                         {
                             Int32 oldStatus = deviceNode.Overlay;
@@ -550,7 +550,6 @@ namespace torneTec.PlatformManagement.CoreAdapter
             try
             {
                 IHWDiagnosis currentSubItem = (IHWDiagnosis)deviceNode.CoreTreeItem;
-                ListView.SelectedListViewItemCollection items = this.diagnosisListview.SelectedItems;
                 foreach (DiagnosisListViewItem item in this.diagnosisListview.SelectedItems)
                 {
                     currentSubItem.ClearAcknowlegedMessage(item.Diagnose);
@@ -796,8 +795,6 @@ namespace torneTec.PlatformManagement.CoreAdapter
                 delButton.Enabled = false;
                 IHWDiagnosis currentSubItem = (IHWDiagnosis)deviceNode.CoreTreeItem;
 
-                ListView.SelectedListViewItemCollection items = this.diagnosisListview.SelectedItems;
-
                 foreach (DiagnosisListViewItem item in this.diagnosisListview.SelectedItems)
                 {
                     currentSubItem.ClearAcknowlegedMessage(item.Diagnose);
@@ -826,7 +823,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
                 node.Status = DiagnosticStatus.Unset;
                 node.StatusForeign = DiagnosticStatus.Unset;
                 UpdateOverlaysAndIcons(node);
-                this.OnUpdateNode((object)this, new UpdatePlatformEventArgs(node.Text, node.Name));
+                this.OnUpdateNode(this, new UpdatePlatformEventArgs(node.Text, node.Name));
 
 
 
@@ -847,8 +844,8 @@ namespace torneTec.PlatformManagement.CoreAdapter
                 switch (node.Status)
                 {
                     case DiagnosticStatus.Unset:
-                        IHWDiagnosis test = (IHWDiagnosis)node.CoreTreeItem;
-                        if (test.DiagnosisInfo.Prio2Disabled || !test.DiagnosisInfo.Prio2Possible)
+                        IHWDiagnosis diagCoreTree = (IHWDiagnosis)node.CoreTreeItem;
+                        if (diagCoreTree.DiagnosisInfo.Prio2Disabled || !diagCoreTree.DiagnosisInfo.Prio2Possible)
                         {
                             node.Overlay = 3;
                             node.ActiveIcon = node.Icon;
@@ -1080,8 +1077,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
                                 break;
 
                             case DiagnosticStatus.Ack:
-                                DiagnosticTriggerStatus tmpDiagnosis = iEntry.State;
-                                if (tmpDiagnosis == DiagnosticTriggerStatus.eDiagnosticStatusTriggered)
+                                if (iEntry.State == DiagnosticTriggerStatus.eDiagnosticStatusTriggered)
                                 {
                                     if (iEntry.ErrorCode == 1)
                                     {
@@ -1095,8 +1091,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
                                 break;
 
                             case DiagnosticStatus.Unset:
-                                DiagnosticTriggerStatus tmpDiagnosisEntry = iEntry.State;
-                                switch (tmpDiagnosisEntry)
+                                switch (iEntry.State)
                                 {
                                     case DiagnosticTriggerStatus.eDiagnosticStatusTriggered:
                                         if (iEntry.ErrorCode == 1)
@@ -1133,7 +1128,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
                         if (fireUpdateEvent)
                         {
                             if (OnUpdateNode != null)
-                                OnUpdateNode((object)this, new UpdatePlatformEventArgs(knoten.Text, knoten.Name));
+                                OnUpdateNode(this, new UpdatePlatformEventArgs(knoten.Text, knoten.Name));
                         }
                     }
 
@@ -1297,7 +1292,6 @@ namespace torneTec.PlatformManagement.CoreAdapter
         {
             Int32 i = 0;
             Int32 iconNo = -1;
-            Int32 subID = 2;
             String name = "";
             currentTreeItem.NameChanged += new EventHandler(EventHandler_NameChanged);
             IHWDiagnosis diagnosisTreeItem = currentTreeItem as IHWDiagnosis;
@@ -1327,17 +1321,15 @@ namespace torneTec.PlatformManagement.CoreAdapter
                             break;
                     }
 
-                    subID = currentNode.Id + i + 1;
-                    bool updateRequired = true;
-                    IHardwareItem hwItem = item;
-                    if (hwItem != null)
+                    bool itemUpToDate = true;
+                    if (item != null)
                     {
-                        if (hwItem.UpdateRequired)
+                        if (item.UpdateRequired)
                         {
-                            updateRequired = false;
+                            itemUpToDate = false;
                         }
                     }
-                    if (updateRequired == false)
+                    if (itemUpToDate == false)
                     {
                         this.firmwareUpToDate = false;
                     }
@@ -1406,7 +1398,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
                         catch (SystemException)
                         {
                             this.MessageWrapper.Submit(new Error_Reading_Processor_Mode());
-                            if (updateRequired)
+                            if (itemUpToDate)
                             {
                                 m_StackStateIcons.TryGetValue(RapidProStackStates.noMC, out iconNo);
                             }
@@ -1448,12 +1440,12 @@ namespace torneTec.PlatformManagement.CoreAdapter
                     this.m_StackStateIcons = xmlParser.getStackIcons();
                 }
 
-                IHardwareItem handle = null;
+                IHardwareItem hardwareItem = null;
                 if (this.deviceHandleToUse != null)
                 {
                     try
                     {
-                        handle = this.deviceHandleToUse.Inventory;
+                        hardwareItem = this.deviceHandleToUse.Inventory;
                     }
                     catch (SystemException ex)
                     {
@@ -1461,27 +1453,25 @@ namespace torneTec.PlatformManagement.CoreAdapter
                     }
                 }
 
-                if (handle != null)
+                if (hardwareItem != null)
                 {
                     this.MessageWrapper.Submit(new Succ_Core_Connection());
 
-                    IHWTopology dev = handle as IHWTopology;
+                    IHWTopology dev = hardwareItem as IHWTopology;
                     this.hasCpu = dev.HasCpu;
                     this.m_DeviceTree = new CoreAdapterDeviceTree(null, "Interface", "Host", -1, this.xmlParser, this.m_DeviceID, this.MessageWrapper);
-                    this.m_DeviceTree.Root.AddChild(new CoreAdapterDeviceNode(handle,
-                        handle.Name,
-                        handle.Name,
+                    this.m_DeviceTree.Root.AddChild(new CoreAdapterDeviceNode(hardwareItem,
+                        hardwareItem.Name,
+                        hardwareItem.Name,
                         this.m_DeviceTree.Root,
                         1,
                         -1,
                         this.xmlParser,
                         this.m_DeviceID,
                         this.MessageWrapper));
-                    BuildDeviceTree(m_DeviceTree.Root.Children[0], handle);
+                    BuildDeviceTree(m_DeviceTree.Root.Children[0], hardwareItem);
                     if (!this.firmwareUpToDate)
                     {
-                        Control[] tmp;
-                        tmp = this.m_DevicePrefCtrl.Control.Controls.Find("Checkbox_IOCircuit", true);
                         this.m_DevicePrefCtrl.Control.Enabled = false;
 
                         deviceNode.FirmwareOK = false;
@@ -1796,7 +1786,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
             CoreAdapterDeviceNode current = m_DeviceTree.SearchNode(iname, this.m_DeviceTree.Root);
             IHWDiagnosis currentSubItem = (IHWDiagnosis)current.CoreTreeItem;
             tree = CoreAdapterContextMenuTree.SearchContextMenuByDeviceNodeName(contextTrees, this.m_DeviceTree, iname);
-            node = (PlatformManagerCoreAdapterContextMenuNode)tree.SearchNodeByID(lMenuItemId, tree.Root);
+            node = tree.SearchNodeByID(lMenuItemId, tree.Root);
             cmdId = node.CmdId;
 
             switch (cmdId)
@@ -2604,7 +2594,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
                     if (current != null)
                     {
                         //sets the StateOverlay
-                        pvaAttribute = (object)(current.Overlay + Int32.Parse(Contents.State_Icons_Offset));
+                        pvaAttribute = current.Overlay + Int32.Parse(Contents.State_Icons_Offset);
                     }
                     break;
                 case NodeAttribute.lNodeToolTipText:

@@ -3,7 +3,7 @@ namespace torneTec.PlatformManagement.CoreAdapter.Messages
     using torneTec.Common.MessageHandler;
 
     /// <summary>
-    /// Displates a warning message for the user about ralibility of the application as application resource conflict has occured.
+    /// Displays a warning message for the user about reliability of the application as application resource conflict has occured.
     /// </summary>
     public class IDS_APPLICATION_RESOURCE_CONFLICT : BaseMessage
     {
