@@ -116,6 +116,9 @@ namespace torneTec.HostCoreServer.DeviceListProvider
 
         public bool Disposed { get; private set; }
 
+        // Set to play a device whose inventory cannot be read for a while.
+        public bool InventoryUnreadable { get; set; }
+
         public IHardwareItem Inventory
         {
             get
@@ -123,6 +126,11 @@ namespace torneTec.HostCoreServer.DeviceListProvider
                 if (this.Disposed)
                 {
                     throw new ObjectDisposedException("ScalexioDevice");
+                }
+
+                if (this.InventoryUnreadable)
+                {
+                    throw new InvalidOperationException("The inventory cannot be read.");
                 }
 
                 return this.m_Inventory;

@@ -37,6 +37,8 @@ namespace CoreAdapter.Tests
             var unended = new CoreAdapterXML("<A><TYPEDEF><Board>Board;Carrier</Board><HILBoard>DS*</HILBoard></TYPEDEF></A>");
             Assert.That(unended.GetTypeByCoreNodeType("Carrier"), Is.EqualTo("Board"), "last entry without ';'");
             Assert.That(unended.GetTypeByCoreNodeType("DS2655"), Is.EqualTo("HILBoard"), "star entry without ';'");
+            var gap = new CoreAdapterXML("<A><TYPEDEF><HILBoard>DS*;;IO*</HILBoard></TYPEDEF></A>");
+            Assert.That(gap.GetTypeByCoreNodeType("IO7"), Is.EqualTo("HILBoard"), "an empty entry is skipped");
         }
 
         [Test]

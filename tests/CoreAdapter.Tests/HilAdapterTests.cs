@@ -41,6 +41,7 @@ namespace CoreAdapter.Tests
         private static readonly string Dir = Path.Combine(Path.GetTempPath(), "HilAdapterTests");
         private static readonly string Rta = Path.Combine(Dir, "demo.rta");
         private static readonly string Sdf = Path.Combine(Dir, "demo.sdf");
+        private static readonly string UpperSdf = Path.Combine(Dir, "DEMO2.SDF");
         private static readonly string NewIo = Path.Combine(Dir, "newio.rta");
         private static readonly string Missing = Path.Combine(Dir, "missing.rta");
 
@@ -62,6 +63,7 @@ namespace CoreAdapter.Tests
             File.WriteAllText(Rta, "DS4101\n");
             File.WriteAllText(NewIo, "DS4301\n");
             File.WriteAllText(Sdf, "[SystemDescription]\nApplication=demo.rta\n");
+            File.WriteAllText(UpperSdf, "[SystemDescription]\nApplication=demo.rta\n");
         }
 
         [SetUp]
@@ -142,6 +144,14 @@ namespace CoreAdapter.Tests
             Assert.That(recreated.Wait(5000), Is.True);
             Assert.That(this.Output, Does.Contain("InventoryViewChanged Information 47: " + Contents.IDS_NETWORK_VIEW));
             Assert.That(this.Lines().Count, Is.EqualTo(7));
+
+            this.m_Adapter.LoadRTApplication(Rta, LoadOption.ReuseAlreadyLoaded);
+            this.m_Device.InventoryUnreadable = true;
+            this.m_Devices.SwitchView(InventoryView.HardwareView);
+            Assert.That(this.m_Adapter.PlatformTree, Is.Null, "inventory not read");
+            this.m_Device.InventoryUnreadable = false;
+            this.m_Devices.SwitchView(InventoryView.NetworkView);
+            Assert.That(this.Lines(), Has.Member("   demo [demo] 4/15"), "read again: the tree is rebuilt with the application");
         }
 
         [Test]
@@ -182,6 +192,7 @@ namespace CoreAdapter.Tests
             Assert.That(this.Output, Does.Contain("Host: Progress start").And.Contain("Host: Progress closed"));
 
             Assert.That(((IControllableRealTimeApplication)this.m_Adapter.LoadRTApplication(Rta, LoadOption.ReuseAlreadyLoaded)).ID, Is.EqualTo(id));
+            Assert.That(((IControllableRealTimeApplication)this.m_Adapter.LoadRTApplication(UpperSdf, LoadOption.ReuseAlreadyLoaded)).ID, Is.EqualTo(id), "upper-case .SDF");
             var restarted = (IControllableRealTimeApplication)this.m_Adapter.LoadRTApplication(Rta, LoadOption.ReuseAlreadyLoaded | LoadOption.Restart);
             Assert.That(restarted.ID, Is.EqualTo(id), "reused, though Restart");
             Assert.That(((IControllableRealTimeApplication)this.m_Adapter.LoadRTApplication(Rta, LoadOption.Restart)).ID, Is.Not.EqualTo(id));
@@ -193,6 +204,12 @@ namespace CoreAdapter.Tests
             Assert.That(this.Output, Does.Contain("IDS_LOAD_APPLICATION_FAILED Error 16: " + Missing));
             this.Com.LoadRealtimeApplicationControlled(Sdf, true, false, ReducedCompatibilityBehavior.Cancel);
             Assert.That(this.Com.RealTimeApplication.State, Is.EqualTo(ApplicationState.Stopped));
+
+            this.m_Host.Objects[ObjectFactoryTypeNames.DownloadManagerFactory] = () => throw new InvalidOperationException("No download service.");
+            var withoutManager = this.Create(new HILAdapter(ScalexioDevice.Parse(XElement.Parse(Xml.Replace("127.0.0.2", "127.0.0.9"))), "S5", 5));
+            Assert.That(withoutManager.DownloadRtApplicationWithDialogs(Rta, false), Is.False);
+            Assert.That(this.Output, Does.Contain("Error_Internal_Exception Error 6: No download service."));
+            withoutManager.Dispose();
         }
 
         [Test]
@@ -212,8 +229,11 @@ namespace CoreAdapter.Tests
             Assert.That(new object[] { app.Name, app.FullPath, app.BuildDateTime }, Is.EqualTo(new object[] { "demo", Rta, File.GetLastWriteTime(Rta) }));
             Assert.That(app.ApplicationParts.Select(p => p.Name + p.ID), Is.EqualTo(new[] { "demo" + ((IControllableRealTimeApplication)app).ID }));
             Assert.That(app.RealTimeApplicationParts.Count, Is.EqualTo(1));
+            var manager = (DeviceDownloadManager)this.m_Adapter.DownloadManager;
+            int listeners = manager.Listeners;
             Assert.That(this.m_Adapter.RTApplications.Select(a => a.Name), Is.EqualTo(new[] { "demo" }));
             Assert.That(this.Com.RealTimeApplication.Name, Is.EqualTo("demo"));
+            Assert.That(manager.Listeners, Is.EqualTo(listeners), "an application asked for again adds no listener");
 
             app.Unload();
             Assert.That(this.Node("demo"), Is.Null);

@@ -225,10 +225,13 @@ namespace CoreAdapter.Tests
             channel.Trigger(2, "Open load");
             channel.Acknowledge();
             channel.Trigger(3, "Short circuit");
-            List<string> before = null, sorted = null, after = null, triggeredPopup = null, acknowledgedPopup = null;
+            List<string> before = null, sorted = null, after = null, triggeredPopup = null, acknowledgedPopup = null, refreshed = null;
             string header = null;
+            Form shown = null;
+            bool deviceThreadDone = false;
             this.WhenShown(dialog =>
             {
+                shown = dialog;
                 ListView list = (ListView)dialog.Controls.Find("listViewDiagnose", true).Single();
                 Button delete = (Button)dialog.Controls.Find("DEL_BTN", true).Single();
                 before = Rows(list);
@@ -243,6 +246,11 @@ namespace CoreAdapter.Tests
                 acknowledgedPopup = Popup(list).Append(delete.Enabled.ToString()).ToList();
                 delete.PerformClick();
                 after = Rows(list);
+                var deviceThread = new Thread(() => channel.Trigger(2, "Open load"));
+                deviceThread.Start();
+                deviceThreadDone = deviceThread.Join(3000);
+                Application.DoEvents();
+                refreshed = Rows(list);
                 ((Button)dialog.Controls.Find("HELP_BTN", true).Single()).PerformClick();
                 ((Button)dialog.Controls.Find("OK_BTN", true).Single()).PerformClick();
             });
@@ -254,7 +262,10 @@ namespace CoreAdapter.Tests
             Assert.That(triggeredPopup, Is.EqualTo(new[] { "False" }), "nothing to delete for a triggered message");
             Assert.That(acknowledgedPopup, Is.EqualTo(new[] { "Delete Message", "True" }));
             Assert.That(after, Is.EqualTo(new[] { "DoCh1 eDiagnosticStatusTriggered Short circuit" }));
+            Assert.That(deviceThreadDone, Is.True, "a diagnosis on the device's thread does not wait for the dialog's thread");
+            Assert.That(refreshed.Count, Is.EqualTo(2), "the dialog lists it");
             Assert.That(this.Output, Does.Contain("Host: Help  1"));
+            Assert.That(shown.IsDisposed, Is.True, "the closed dialog is released");
         }
 
         [Test]
@@ -355,6 +366,9 @@ namespace CoreAdapter.Tests
             this.Create(owner: "Other");
             this.m_Adapter.Dispose();
             Assert.That(this.m_Device.IsDisposed, Is.False, "not managed by the platform");
+            int printed = this.Output.Length;
+            this.m_Device.Vanish();
+            Assert.That(this.Output.Substring(printed), Does.Not.Contain("DestroyPlatform"), "a disposed adapter no longer listens");
         }
 
         private static void Invoke(object target, string method, EventArgs args)

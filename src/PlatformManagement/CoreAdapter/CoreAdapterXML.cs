@@ -136,7 +136,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
                     if(parser != null)
                         for(int i = 0; (!found) && (parser.Count > i); i++)
                         {
-                            if(iname.Contains(parser[i].Substring(0, parser[i].Length -1)))
+                            if(parser[i].Length > 0 && iname.Contains(parser[i].Substring(0, parser[i].Length -1)))
                             {
                                 found = true;
                             }

@@ -160,6 +160,12 @@ namespace torneTec.PlatformManagement.CoreAdapter
         /// </summary>
         private IDownloadManager m_SteeredDownloadManager;
 
+        /// <summary>
+        /// The automation object last handed out for a loaded application. It listens to the download manager
+        /// until its application is unloaded, so it is handed out again rather than a new one for each request.
+        /// </summary>
+        private ControllableRealTimeApplication m_ControllableRta;
+
         private IApplication temp_duplicateApplication = null;
 
         private delegate void ProgressDelegater(ProgressEventArgs e);
@@ -242,8 +248,11 @@ namespace torneTec.PlatformManagement.CoreAdapter
         private IDownloadManager GetDownloadManager()
         {
             if (Disposed) return null;
-            if (m_SteeredDownloadManager == null)
-                this.InitializeDownloadManagement();
+            lock (m_DownloadManagerLockObject)
+            {
+                if (m_SteeredDownloadManager == null)
+                    this.InitializeDownloadManagement();
+            }
             return m_SteeredDownloadManager;
         }
 
@@ -279,8 +288,9 @@ namespace torneTec.PlatformManagement.CoreAdapter
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.MessageWrapper.Submit(new Messages.Error_Internal_Exception(ex.Message));
                 return;
             }
         }
@@ -350,53 +360,62 @@ namespace torneTec.PlatformManagement.CoreAdapter
 
         private void AttachToMessageDispatchServer()
         {
-            ISpServiceProvider serviceProvider = m_ObjFactory.CreateFromQualifiedName<ISpServiceProvider>(ObjectFactoryTypeNames.ServiceProvider, false);
-            m_FilterManager = null;
-            m_MessageDispatcher = null;
-            m_FilterID = -1;
-            try
+            lock (lockObject)
             {
-                m_MessageDispatcher = new MessageDispatcherClass();
-                if (null != m_MessageDispatcher)
+                // Dispose may have run first: it releases what this creates under the same lock
+                if (m_DeviceHandleToUse == null)
                 {
-                    Ipc.Ipv4Info ipInfo = m_DeviceHandleToUse.LinkInfo as Ipc.Ipv4Info;
-                    try
+                    return;
+                }
+
+                ISpServiceProvider serviceProvider = m_ObjFactory.CreateFromQualifiedName<ISpServiceProvider>(ObjectFactoryTypeNames.ServiceProvider, false);
+                m_FilterManager = null;
+                m_MessageDispatcher = null;
+                m_FilterID = -1;
+                try
+                {
+                    m_MessageDispatcher = new MessageDispatcherClass();
+                    if (null != m_MessageDispatcher)
                     {
-                        m_MessageDispatcher.AdviseByIp((int)ipInfo.IpAddress, out m_FilterID);
-                        if (m_FilterID != -1)
+                        Ipc.Ipv4Info ipInfo = m_DeviceHandleToUse.LinkInfo as Ipc.Ipv4Info;
+                        try
                         {
-                            Guid idOfFilterManager = typeof(IDSFilterManager).GUID;
-
-                            if (!Guid.Empty.Equals(idOfFilterManager) && (serviceProvider != null))
+                            m_MessageDispatcher.AdviseByIp((int)ipInfo.IpAddress, out m_FilterID);
+                            if (m_FilterID != -1)
                             {
-                                try
-                                {
-                                    object obj = serviceProvider.GetService(idOfFilterManager);
-                                    if (obj != null)
-                                    {
-                                        m_FilterManager = obj as IDSFilterManager;
-                                        if (null != m_FilterManager)
-                                        {
-                                            m_FilterManager.AddFilter(m_FilterID);
-                                        }
-                                    }
+                                Guid idOfFilterManager = typeof(IDSFilterManager).GUID;
 
-                                }
-                                catch (System.SystemException)
+                                if (!Guid.Empty.Equals(idOfFilterManager) && (serviceProvider != null))
                                 {
+                                    try
+                                    {
+                                        object obj = serviceProvider.GetService(idOfFilterManager);
+                                        if (obj != null)
+                                        {
+                                            m_FilterManager = obj as IDSFilterManager;
+                                            if (null != m_FilterManager)
+                                            {
+                                                m_FilterManager.AddFilter(m_FilterID);
+                                            }
+                                        }
+
+                                    }
+                                    catch (System.SystemException)
+                                    {
+                                    }
                                 }
                             }
                         }
-                    }
-                    catch (System.Runtime.InteropServices.COMException)
-                    {
-                        //error referring IP address which is not supported by filter manager
+                        catch (System.Runtime.InteropServices.COMException)
+                        {
+                            //error referring IP address which is not supported by filter manager
+                        }
                     }
                 }
-            }
-            //couldn't find the MessageDispatch object at the localhost
-            catch (System.Runtime.InteropServices.COMException)
-            {
+                //couldn't find the MessageDispatch object at the localhost
+                catch (System.Runtime.InteropServices.COMException)
+                {
+                }
             }
         }
 
@@ -759,6 +778,10 @@ namespace torneTec.PlatformManagement.CoreAdapter
             {
                 Messages.Succ_Core_Connection coreConnected = new Messages.Succ_Core_Connection();
                 this.MessageWrapper.Submit(coreConnected);
+                if (m_DeviceTree == null)
+                {
+                    m_DeviceTree = new CoreAdapterDeviceTree(this);
+                }
                 m_DeviceTree.Create(null, "Interface", "Host", -1);
                 // Now add the Systemnode
 
@@ -772,6 +795,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
             else
             {
                 this.m_DeviceTree = null;
+                m_CNNode = null;
                 Messages.Error_Core_Connection coreConnectionError = new Messages.Error_Core_Connection();
                 this.MessageWrapper.Submit(coreConnectionError);
             }
@@ -1284,9 +1308,12 @@ namespace torneTec.PlatformManagement.CoreAdapter
             this.InitDeviceTree();
             OnRecreateEvent();
 
-            foreach (IApplication app in this.GetLoadedRealTimeApplications())
+            if (m_CNNode != null)
             {
-                this.AddRTANode(app);
+                foreach (IApplication app in this.GetLoadedRealTimeApplications())
+                {
+                    this.AddRTANode(app);
+                }
             }
 
             if (this.MessageWrapper != null)
@@ -1310,7 +1337,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
         private bool TryGetRTAPath(string appPath, out string rtaPath)
         {
             rtaPath = null;
-            if (Path.GetExtension(appPath) == ".sdf")
+            if (string.Equals(Path.GetExtension(appPath), ".sdf", StringComparison.OrdinalIgnoreCase))
             {
                 if (m_SdfParser != null)
                 {
@@ -1958,6 +1985,18 @@ namespace torneTec.PlatformManagement.CoreAdapter
 
         #region IRTApplicationSupportingPlatform interface implementation
 
+        /// <summary>
+        /// Returns the automation object of a loaded application: the one handed out before, if it stands for it.
+        /// </summary>
+        private ControllableRealTimeApplication GetControllableRta(IApplication application)
+        {
+            if (m_ControllableRta == null || !m_ControllableRta.Wraps(application))
+            {
+                m_ControllableRta = new ControllableRealTimeApplication(this, application);
+            }
+            return m_ControllableRta;
+        }
+
         private PlatformInterfaces.IControllableRealTimeApplication InternalDownloadRtApplication(string targetPath, ISteerer steerer)
         {
             if (!STAInvoker.InvokeRequired)
@@ -1968,7 +2007,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
                       targetPath, steerer, out coreRta);
                 if (isDownloaded)
                 {
-                    controllableRta = new ControllableRealTimeApplication(this, coreRta);
+                    controllableRta = GetControllableRta(coreRta);
                 }
 
                 return controllableRta;
@@ -1999,7 +2038,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
                     ICollection<IApplication> loadedApps = dwManager.GetLoadedApplications();
                     foreach (IApplication app in loadedApps)
                     {
-                        rtApplications.RTApplications.Add(new ControllableRealTimeApplication(this, app));
+                        rtApplications.RTApplications.Add(GetControllableRta(app));
                     }
                 }
                 return rtApplications;
@@ -2550,7 +2589,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
                 // read all loaded RT apps from core and return the first one
                 IApplication app = this.GetLoadedRealTimeApplications().FirstOrDefault();
                 if (app != null)
-                    return new ControllableRealTimeApplication(this, app);
+                    return GetControllableRta(app);
 
                 return null;
             }

@@ -507,7 +507,10 @@ namespace torneTec.PlatformManagement.CoreAdapter
             helpBtn.TabIndex = 3;
             m_Gripper.TabIndex = 4;
 
-            this.m_DiagnosticDialog.ShowDialog();
+            using (this.m_DiagnosticDialog)
+            {
+                this.m_DiagnosticDialog.ShowDialog();
+            }
         }
 
         private void diagnosisDialog_HelpRequested(object sender, EventArgs hlpevent)
@@ -566,6 +569,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
 #if DEBUG
                 Trace.WriteLine("Exception caught @Memberfunction 'deleteMenuItem_Click' in Class '" + this.GetType().Name + "': " + ex.Message);
 #endif
+                this.MessageWrapper.Submit(new Error_Internal_Exception(ex.ToString()));
             }
         }
 
@@ -705,6 +709,11 @@ namespace torneTec.PlatformManagement.CoreAdapter
         // aktualisiere die DiagnosisListview, z.B. nach einer Löschaktion
         private void RefreshListView()
         {
+            if (diagnosisListview == null)
+            {
+                return; // the dialog was closed before a refresh posted by OnDiagnosis came
+            }
+
             if (diagnosisListview.InvokeRequired)
             {
                 diagnosisListview.Invoke(listViewItemsClearDelegater);
@@ -812,6 +821,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
 #if DEBUG
                 Trace.WriteLine("Exception caught @Memberfunction 'listView_del_Btn_Click' in Class '" + this.GetType().Name + "': " + ex.Message);
 #endif
+                this.MessageWrapper.Submit(new Error_Internal_Exception(ex.ToString()));
             }
         }
 
@@ -1173,7 +1183,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
                                         {
                                             if (this.diagnosisListview.InvokeRequired)
                                             {
-                                                this.diagnosisListview.Invoke(this.refreshListviewDelegater);
+                                                this.diagnosisListview.BeginInvoke(this.refreshListviewDelegater);
                                             }
                                             else
                                             {
@@ -1193,7 +1203,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
                                                     {
                                                         if (diagnosisListview.InvokeRequired)
                                                         {
-                                                            diagnosisListview.Invoke(refreshListviewDelegater);
+                                                            diagnosisListview.BeginInvoke(refreshListviewDelegater);
                                                         }
                                                         else
                                                         {
@@ -2823,6 +2833,7 @@ namespace torneTec.PlatformManagement.CoreAdapter
                         try
                         {
                             this.deviceHandleToUse.OnProcessorModeChanged -= new EventHandler(this.OnProcessorStateChange);
+                            this.deviceHandleToUse.OnSystemInvisible -= this.handle_OnSystemInvisible;
                             UnregisterHardwareItemEvents(this.m_DeviceTree.Root);
                         }
                         catch (Exception)

@@ -39,6 +39,11 @@ namespace torneTec.PlatformManagement.CoreAdapter.Automation
             rta = application;
         }
 
+        internal bool Wraps(DownloadManagement.IApplication application)
+        {
+            return rta != null && Object.Equals(rta, application);
+        }
+
         private void DownloadManager_ApplicationStateChanged(object sender, DownloadManagement.ApplicationEventArgs e)
         {
             if (e.Action == DownloadManagement.ApplicationAction.RtaUnloaded &&
